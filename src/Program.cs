@@ -63,6 +63,7 @@ namespace TELRIREX.Library.Publish.WebJob
             .AddScoped<IBaseOperationRepository, BaseOperationRepository>()
             .AddScoped<IChangesetRepository, ChangesetRepository>()
             .AddSingleton<INameResolver, PublishJobNameResolver>()
+            .AddSingleton<Microsoft.Azure.WebJobs.Host.IJobActivator, PublishJobActivator>()
             .AddSingleton<ILogger, Logger<PublishQueueProcessor>>()
             .AddScoped<ILibraryDBContextFactoryConfigurations, LibraryDBContextFactoryConfigurations>()
             .AddScoped<LibraryDbContextFactory>()

@@ -1,0 +1,9 @@
+namespace TELRIREX.APT.Framework.Caching
+{
+    public enum CacheExpirationMode
+    {
+        Absolute,
+        Sliding,
+        AbsoluteRelative
+    }
+}

@@ -1,0 +1,7 @@
+namespace TELRIREX.APT.Framework.Data.Core
+{
+    public interface IUnitOfWork
+    {
+        void Commit();
+    }
+}

@@ -1,0 +1,7 @@
+namespace TELRIREX.Library.AMT.BusinessEntities
+{
+    public interface ILibraryUserContext
+    {
+        string EmailId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TELRIREX.Library.AMT.BusinessEntities
+{
+    public class LibraryUserContext : ILibraryUserContext
+    {
+        public string EmailId { get; set; }
+    }
+}

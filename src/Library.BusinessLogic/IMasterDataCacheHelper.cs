@@ -1,0 +1,6 @@
+namespace TELRIREX.Library.BusinessLogic
+{
+    public interface IMasterDataCacheHelper
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TELRIREX.Library.DataAccess.Repository.Interfaces
+{
+    public interface IAuditRepository
+    {
+    }
+}

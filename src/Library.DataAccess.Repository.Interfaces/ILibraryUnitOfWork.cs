@@ -1,0 +1,9 @@
+namespace TELRIREX.Library.DataAccess.Repository.Interfaces
+{
+    public interface ILibraryUnitOfWork
+    {
+        void Begin();
+
+        void DetachAll();
+    }
+}

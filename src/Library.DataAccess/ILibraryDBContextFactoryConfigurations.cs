@@ -1,0 +1,11 @@
+namespace TELRIREX.Library.DataAccess
+{
+    public interface ILibraryDBContextFactoryConfigurations
+    {
+        string ConnectionString { get; }
+
+        int CommandTimeoutInSeconds { get; }
+
+        bool IsEFLoggingEnabled { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TELRIREX.Library.Utility
+{
+    public enum BaseOperationType
+    {
+        Publish
+    }
+}

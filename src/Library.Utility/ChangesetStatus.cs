@@ -1,0 +1,9 @@
+namespace TELRIREX.Library.Utility
+{
+    public enum ChangesetStatus
+    {
+        Working,
+        Preview,
+        Backup
+    }
+}

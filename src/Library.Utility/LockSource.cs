@@ -1,0 +1,9 @@
+namespace TELRIREX.Library.Utility
+{
+    public enum LockSource
+    {
+        None,
+        PublishInProcess,
+        BackupInProcess
+    }
+}
