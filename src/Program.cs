@@ -44,10 +44,9 @@ namespace TELRIREX.Library.Publish.WebJob
         /// </summary>
         private static void AddLibraryServices(this IServiceCollection serviceCollection, IPublishJobSettings appSettings)
         {
-           // The job has one user context with a fixed email. The processor overwrites EmailId per
-           // message, and because the context is a singleton, that value is shared by every
-           // message handled at the same time.
-           serviceCollection.AddSingleton<ILibraryUserContext>(new LibraryUserContext
+           // Each message's scope has its own user context with a fixed email. The processor
+           // overwrites EmailId with the requester's, which no other message sees.
+           serviceCollection.AddScoped<ILibraryUserContext>(e => new LibraryUserContext
             {
                 EmailId = "Publish Job"
             })

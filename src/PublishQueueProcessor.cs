@@ -53,6 +53,7 @@ namespace TELRIREX.Library.Publish.WebJob
             var cacheService = scope.ServiceProvider.GetRequiredService<IMasterDataCacheHelper>();
             var baseOperationRepository = scope.ServiceProvider.GetRequiredService<IBaseOperationRepository>();
             var libraryUserContext = scope.ServiceProvider.GetRequiredService<ILibraryUserContext>();
+            bool committed = false;
             try
             {
                 // Publishing goes ahead only when three checks pass: the changeset's base has a
@@ -91,23 +92,24 @@ namespace TELRIREX.Library.Publish.WebJob
                 //deleted backup changesets as part of publish
                 await MarkBackupChangesetsForDelete(baseInfo, newWorkingChangesetId, publishQueueMessage, changesetQueryRepository, changesetRepository);
 
-                // The lock change is made under the requester's email, not "Publish Job". Because
-                // the context is a singleton, this assignment persists after the message finishes.
+                // The lock change is made under the requester's email, not "Publish Job". The
+                // context belongs to this message's scope.
                 libraryUserContext.EmailId = publishQueueMessage.UserEmailId;
                 
                 logger.LogInformation("Starting - Changing Lock Source from Publish to Backup");
                 await baseRepository.LockBase(baseInfo.Id, LockSource.BackupInProcess);
                 logger.LogInformation("Finishing - Changing Lock Source from Publish to Backup");
                 // The queue messages are sent only after the commit. If enqueueing then fails, the
-                // catch block still unlocks the base even though the publish is already committed.
+                // publish stays committed and the base keeps its backup lock.
                 unitOfWork.Commit();
+                committed = true;
 
                 DateTime endTime = DateTime.UtcNow;
                 this.logger.LogInformation("Time taken to process publish message with operation Id - {0} and Changeset Id : {1} is : {2} seconds", publishQueueMessage.TelemetryOperationId, publishQueueMessage.ChangesetId, endTime.Subtract(startTime).TotalSeconds);
                 this.logger.LogInformation("Publish is successful for changeset id : {0} and message is placed to PDF queue", publishQueueMessage.ChangesetId);
 
                 // Guid.Parse throws if TelemetryOperationId is not a valid GUID. That happens
-                // after the commit, so the base ends up unlocked.
+                // after the commit, so the base stays locked for backup.
                 await queueManager.EnqueueCreateBackupMessageAsync(newWorkingChangesetId, publishQueueMessage.UserEmailId, Guid.Parse(publishQueueMessage.TelemetryOperationId), publishQueueMessage.EmployeeId);
                 //add pdf message to queue
                 await queueManager.EnqueuePdfGeneratorMessage(publishQueueMessage.ChangesetId, publishQueueMessage.UserEmailId, publishQueueMessage.TelemetryOperationId);
@@ -118,10 +120,15 @@ namespace TELRIREX.Library.Publish.WebJob
                 // message as handled and does not retry it.
                 this.logger.LogError("An exception occurred while publishing the changeset for changesetId {0} Exception: {1}", publishQueueMessage.ChangesetId, ex);
 
-                //Unlock the base if the processing fails
+                //Unlock the base if the processing fails before the publish is committed
+                if (committed)
+                {
+                    return;
+                }
+
                 libraryUnitOfWork.DetachAll();
                 // If the unlock itself fails, that failure is only logged. The base can then stay
-                // locked as Publish or Backup.
+                // locked as Publish.
                 try
                 {
                     var baseId= await baseRepository.GetBaseByChangesetId(publishQueueMessage.ChangesetId);

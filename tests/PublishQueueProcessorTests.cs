@@ -140,15 +140,15 @@ namespace TELRIREX.Library.Publish.WebJob.Tests
         }
 
         [Fact]
-        public async Task FailureAfterCommitKeepsThePublishAndUnlocksTheBase()
+        public async Task FailureAfterCommitKeepsThePublishAndTheBackupLock()
         {
             var ids = Seed(1, Owner, 0);
 
             await Publish(new { ChangesetId = ids[1], UserEmailId = Owner, TelemetryOperationId = "not-a-guid" });
 
             Assert.Equal(1L, this.database.QuerySingle<long>("SELECT Status FROM Changesets WHERE Id = @Id", new { Id = Key(ids[1]) }));
-            var unlockedBase = this.database.QuerySingle("SELECT * FROM Bases WHERE Id = @Id", new { Id = Key(ids[0]) });
-            Assert.Equal((0L, (string)null), ((long)unlockedBase.LockSource, (string)unlockedBase.LockedBy));
+            var lockedBase = this.database.QuerySingle("SELECT * FROM Bases WHERE Id = @Id", new { Id = Key(ids[0]) });
+            Assert.Equal((2L, Owner), ((long)lockedBase.LockSource, (string)lockedBase.LockedBy));
         }
     }
 }
