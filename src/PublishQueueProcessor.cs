@@ -60,15 +60,15 @@ namespace TELRIREX.Library.Publish.WebJob
                 // working changeset, the base is locked as PublishInProcess, and the lock belongs
                 // to the requesting user. Each failed check returns quietly and leaves the lock
                 // unchanged.
-                var _changeset = await changesetQueryRepository.GetChangeset(publishQueueMessage.ChangesetId);
-                var workingChangeset = await changesetQueryRepository.TryGetWorkingChangeset(_changeset.BaseId);
+                var changeset = await changesetQueryRepository.GetChangeset(publishQueueMessage.ChangesetId);
+                var workingChangeset = await changesetQueryRepository.TryGetWorkingChangeset(changeset.BaseId);
                 if (workingChangeset == null)
                 {
-                    this.logger.LogInformation("Changeset {0} is not a working set.", _changeset.Id);
+                    this.logger.LogInformation("Changeset {0} is not a working set.", changeset.Id);
                     return;
                 }
 
-                var baseInfo = await baseQueryRepository.TryGetBase(_changeset.BaseId);
+                var baseInfo = await baseQueryRepository.TryGetBase(changeset.BaseId);
                 if (baseInfo.LockSource != LockSource.PublishInProcess)
                 {
                     this.logger.LogInformation("Base {0} is not locked for publish.", baseInfo.Id);
@@ -87,7 +87,7 @@ namespace TELRIREX.Library.Publish.WebJob
 
                 //perform publish accepts
                 var newWorkingChangesetId = await changesetRepository.PublishToPreview(publishQueueMessage.ChangesetId, publishQueueMessage.UserEmailId, publishQueueMessage.EmployeeId);
-                await baseOperationRepository.AddBaseOperation(_changeset.BaseId, BaseOperationType.Publish, newWorkingChangesetId, publishQueueMessage.ChangesetId);
+                await baseOperationRepository.AddBaseOperation(changeset.BaseId, BaseOperationType.Publish, newWorkingChangesetId, publishQueueMessage.ChangesetId);
 
                 //deleted backup changesets as part of publish
                 await MarkBackupChangesetsForDelete(baseInfo, newWorkingChangesetId, publishQueueMessage, changesetQueryRepository, changesetRepository);
