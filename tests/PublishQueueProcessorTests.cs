@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Azure.Storage.Queues;
 using Dapper;
 using Microsoft.Data.Sqlite;
+using TELRIREX.Library.Utility;
 using Xunit;
 
 namespace TELRIREX.Library.Publish.WebJob.Tests
@@ -62,8 +63,8 @@ namespace TELRIREX.Library.Publish.WebJob.Tests
             return id.ToString().ToUpperInvariant();
         }
 
-        /// <summary>Adds a base with the lock and one changeset of each given status (0 Working, 1 Preview, 2 Backup); returns their ids.</summary>
-        private Guid[] Seed(int lockSource, string lockedBy, params int[] statuses)
+        /// <summary>Adds a base with the lock and one changeset of each given status; returns their ids.</summary>
+        private Guid[] Seed(LockSource lockSource, string lockedBy, params ChangesetStatus[] statuses)
         {
             var baseId = Guid.NewGuid();
             this.database.Execute("INSERT INTO Bases (Id, LockSource, LockedBy) VALUES (@Id, @lockSource, @lockedBy)", new { Id = Key(baseId), lockSource, lockedBy });
@@ -106,19 +107,19 @@ namespace TELRIREX.Library.Publish.WebJob.Tests
         [Fact]
         public async Task PublishesTheWorkingChangesetAndHandsTheLockToBackup()
         {
-            var ids = Seed(1, Owner, 0, 2, 2);
+            var ids = Seed(LockSource.PublishInProcess, Owner, ChangesetStatus.Working, ChangesetStatus.Backup, ChangesetStatus.Backup);
             var (baseId, changesetId) = (ids[0], ids[1]);
 
             await Publish(new { ChangesetId = changesetId, UserEmailId = Owner, EmployeeId = "E42", TelemetryOperationId = Guid.NewGuid().ToString() });
 
             var published = this.database.QuerySingle("SELECT * FROM Changesets WHERE Id = @Id", new { Id = Key(changesetId) });
-            Assert.Equal((1L, Owner, "E42"), ((long)published.Status, (string)published.PublishedBy, (string)published.PublishedByEmployeeId));
-            var working = Guid.Parse(this.database.QuerySingle<string>("SELECT Id FROM Changesets WHERE BaseId = @Id AND Status = 0", new { Id = Key(baseId) }));
+            Assert.Equal((ChangesetStatus.Preview, Owner, "E42"), ((ChangesetStatus)published.Status, (string)published.PublishedBy, (string)published.PublishedByEmployeeId));
+            var working = Guid.Parse(this.database.QuerySingle<string>("SELECT Id FROM Changesets WHERE BaseId = @Id AND Status = @Status", new { Id = Key(baseId), Status = ChangesetStatus.Working }));
             var operation = this.database.QuerySingle("SELECT * FROM BaseOperations WHERE BaseId = @Id", new { Id = Key(baseId) });
-            Assert.Equal((0L, Key(working), Key(changesetId)), ((long)operation.OperationType, (string)operation.ChangesetId, (string)operation.SourceChangesetId));
-            Assert.Equal(2, this.database.QuerySingle<int>("SELECT COUNT(*) FROM Changesets WHERE BaseId = @Id AND Status = 2 AND IsMarkedForDelete = 1", new { Id = Key(baseId) }));
+            Assert.Equal((BaseOperationType.Publish, Key(working), Key(changesetId)), ((BaseOperationType)operation.OperationType, (string)operation.ChangesetId, (string)operation.SourceChangesetId));
+            Assert.Equal(2, this.database.QuerySingle<int>("SELECT COUNT(*) FROM Changesets WHERE BaseId = @Id AND Status = @Status AND IsMarkedForDelete = 1", new { Id = Key(baseId), Status = ChangesetStatus.Backup }));
             var lockedBase = this.database.QuerySingle("SELECT * FROM Bases WHERE Id = @Id", new { Id = Key(baseId) });
-            Assert.Equal((2L, Owner), ((long)lockedBase.LockSource, (string)lockedBase.LockedBy));
+            Assert.Equal((LockSource.BackupInProcess, Owner), ((LockSource)lockedBase.LockSource, (string)lockedBase.LockedBy));
             Assert.Single(QueuedChangesetIds("create-backup-queue"), working);
             Assert.Single(QueuedChangesetIds("pdf-generator-queue"), changesetId);
         }
@@ -126,9 +127,9 @@ namespace TELRIREX.Library.Publish.WebJob.Tests
         [Fact]
         public async Task RefusesWithoutWorkingChangesetPublishLockOrOwnership()
         {
-            var noWorkingChangeset = Seed(1, Owner, 1);
-            var notLockedForPublish = Seed(2, Owner, 0);
-            var lockedByAnother = Seed(1, "another@library.test", 0);
+            var noWorkingChangeset = Seed(LockSource.PublishInProcess, Owner, ChangesetStatus.Preview);
+            var notLockedForPublish = Seed(LockSource.BackupInProcess, Owner, ChangesetStatus.Working);
+            var lockedByAnother = Seed(LockSource.PublishInProcess, "another@library.test", ChangesetStatus.Working);
             string before = this.Snapshot();
 
             await Publish(
@@ -142,13 +143,13 @@ namespace TELRIREX.Library.Publish.WebJob.Tests
         [Fact]
         public async Task FailureAfterCommitKeepsThePublishAndTheBackupLock()
         {
-            var ids = Seed(1, Owner, 0);
+            var ids = Seed(LockSource.PublishInProcess, Owner, ChangesetStatus.Working);
 
             await Publish(new { ChangesetId = ids[1], UserEmailId = Owner, TelemetryOperationId = "not-a-guid" });
 
-            Assert.Equal(1L, this.database.QuerySingle<long>("SELECT Status FROM Changesets WHERE Id = @Id", new { Id = Key(ids[1]) }));
+            Assert.Equal(ChangesetStatus.Preview, this.database.QuerySingle<ChangesetStatus>("SELECT Status FROM Changesets WHERE Id = @Id", new { Id = Key(ids[1]) }));
             var lockedBase = this.database.QuerySingle("SELECT * FROM Bases WHERE Id = @Id", new { Id = Key(ids[0]) });
-            Assert.Equal((2L, Owner), ((long)lockedBase.LockSource, (string)lockedBase.LockedBy));
+            Assert.Equal((LockSource.BackupInProcess, Owner), ((LockSource)lockedBase.LockSource, (string)lockedBase.LockedBy));
         }
     }
 }
